@@ -1,11 +1,12 @@
 using JALREVAN.PlcParser.Models;
 using System.Collections.Generic;
+using System.Configuration;
 
 namespace JALREVAN.PlcParser
 {
     public class Config
     {
-        public string IP = "192.168.0.3";
+        public string IP = ConfigurationManager.AppSettings["PlcIP"] ?? "192.168.0.3";
         public short RACK = 0;
         public short SLOT = 2;
         public int PC_TO_PLC_LOOP_TIME = 200;
