@@ -63,8 +63,14 @@ namespace JALREVAN.PlcParser
             if (PLC_FLAG)
             {
                 PLC_FLAG = false;
-                plcInOutService.ReadPLCFlags();
-                PLC_FLAG = true;
+                try
+                {
+                    plcInOutService.ReadPLCFlags();
+                }
+                finally
+                {
+                    PLC_FLAG = true;
+                }
             }
         }
 
@@ -74,9 +80,14 @@ namespace JALREVAN.PlcParser
             {
                 PC_FLAG = false;
 
-                plcInOutService.ReadPCMessages();
-
-                PC_FLAG = true;
+                try
+                {
+                    plcInOutService.ReadPCMessages();
+                }
+                finally
+                {
+                    PC_FLAG = true;
+                }
             }
         }
     }

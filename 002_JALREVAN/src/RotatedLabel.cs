@@ -15,6 +15,7 @@ namespace JALREVAN {
             e.Graphics.TranslateTransform(Width / 1, Height / 4);
             e.Graphics.RotateTransform(RotateAngle);
             e.Graphics.DrawString(NewText, Font, myforeground, 0, 0);
+            myforeground.Dispose();
             // The base paint still runs, so Text draws unrotated on top.
             base.OnPaint(e);
         }

@@ -1,6 +1,6 @@
 // Stand-in for the machine's PLC, a device: listens on 127.0.0.1:102 and keeps each address's bit in memory
 // (all 0 at start). A line a request: "R <address>" answers "1" or "0"; "W <address> <1|0>" stores the bit,
-// prints the write and answers "OK".
+// prints the write and answers "OK". Stopping it drops its connections.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +14,7 @@ namespace PlcSimulator
     {
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 102);
         private readonly Dictionary<string, bool> bits = new Dictionary<string, bool>();
+        private readonly List<TcpClient> clients = new List<TcpClient>();
 
         public Simulator()
         {
@@ -37,6 +38,8 @@ namespace PlcSimulator
                 while (true)
                 {
                     TcpClient client = listener.AcceptTcpClient();
+                    lock (clients)
+                        clients.Add(client);
                     new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
             }
@@ -84,6 +87,8 @@ namespace PlcSimulator
         public void Dispose()
         {
             listener.Stop();
+            lock (clients)
+                clients.ForEach(client => client.Close());
         }
     }
 }

@@ -52,7 +52,7 @@ namespace S7.Net
             lock (writer)
             {
                 writer.WriteLine(line);
-                return reader.ReadLine();
+                return reader.ReadLine() ?? throw new IOException("The PLC closed the connection.");
             }
         }
     }

@@ -11,6 +11,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace JALREVAN.Tests
@@ -63,20 +64,48 @@ namespace JALREVAN.Tests
                 Assert.True(WaitFor(() => Comunicaciones("IN").Any(item => item.FK_Mensaje == 2 && item.InformacionAdicional == "1")));
                 Tester().Write(M2, false);
                 Assert.True(WaitFor(() => Comunicaciones("IN").Any(item => item.FK_Mensaje == 2 && item.InformacionAdicional == "0")));
+
+                // A change made while the server is away is reported once it is back, and the parser lives on.
+                Server.Dispose();
+                Tester().Write(M2, true);
+                Thread.Sleep(500);
+                Server = new RestServer.Server(DataFile);
+                Assert.True(WaitFor(() => Comunicaciones("IN").Any(item => item.FK_Mensaje == 2 && item.InformacionAdicional == "1")));
             }
         }
 
         [Fact]
         public void APcPlcComunicacion_IsTakenOffTheServer_AndWrittenToItsVariable()
         {
-            using (new Simulator())
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
             {
-                new PLCProgram();
-                new ComunicacionService().SetMensajes(new List<Mensaje> { new Mensaje() { ID = 1, FK_Sentido = "PC_PLC", InformacionAdicional = "1" } });
+                using (Simulator simulator = new Simulator())
+                {
+                    new PLCProgram();
+                    new ComunicacionService().SetMensajes(new List<Mensaje> { new Mensaje() { ID = 1, FK_Sentido = "PC_PLC", InformacionAdicional = "1" } });
 
-                Plc tester = Tester();
-                Assert.True(WaitFor(() => (bool)tester.Read(M1)));
-                Assert.Empty(Comunicaciones("PC_PLC"));
+                    Plc tester = Tester();
+                    Assert.True(WaitFor(() => (bool)tester.Read(M1)));
+                    Assert.True(WaitFor(() => Comunicaciones("PC_PLC").Count == 0));
+
+                    // Two commands in one batch, off then on: each one reaches the PLC, in its order.
+                    new ComunicacionService().SetMensajes(new List<Mensaje> { new Mensaje() { ID = 1, FK_Sentido = "PC_PLC", InformacionAdicional = "0" }, new Mensaje() { ID = 1, FK_Sentido = "PC_PLC", InformacionAdicional = "1" } });
+                    Assert.True(WaitFor(() => Comunicaciones("PC_PLC").Count == 0));
+                    Assert.Matches(M1 + " = 1.*" + M1 + " = 0.*" + M1 + " = 1", output.ToString().Replace(Environment.NewLine, " "));
+
+                    // A command that the PLC can't take stays on the server.
+                    simulator.Dispose();
+                    new ComunicacionService().SetMensajes(new List<Mensaje> { new Mensaje() { ID = 1, FK_Sentido = "PC_PLC", InformacionAdicional = "0" } });
+                    Thread.Sleep(1000);
+                    Assert.Single(Comunicaciones("PC_PLC"));
+                }
+            }
+            finally
+            {
+                Console.SetOut(console);
             }
         }
 

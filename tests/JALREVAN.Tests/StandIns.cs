@@ -14,7 +14,8 @@ namespace JALREVAN.Tests
     /// </summary>
     public abstract class StandIns : IDisposable
     {
-        private readonly RestServer.Server Server = new RestServer.Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"));
+        protected static readonly string DataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json");
+        protected RestServer.Server Server = new RestServer.Server(DataFile);
 
         public virtual void Dispose()
         {

@@ -80,6 +80,9 @@ namespace JALREVAN.PlcParser.Services
 
             foreach (var item in MESSAGES_LIST)
             {
+                if (GetVariable(item).Adress == null)
+                    continue;
+
                 switch (item.FK_Sentido)
                 {
                     case "PC_PLC":
@@ -110,7 +113,7 @@ namespace JALREVAN.PlcParser.Services
             return variable;
         }
 
-        private async void Send_PLC_PC_Message(PLCAddress AddresValue)
+        private async Task Send_PLC_PC_Message(PLCAddress AddresValue)
         {
             List<Mensaje> newMessage = new List<Mensaje>();
 
@@ -144,11 +147,14 @@ namespace JALREVAN.PlcParser.Services
                     PLCAddress address = item;
                     address.Value = Message.InformacionAdicional == "1" ? true : false;
 
-                    CURRENT_PLC.Write(address.Adress, address.Value);
+                    lock (CURRENT_PLC)
+                    {
+                        CURRENT_PLC.Write(address.Adress, address.Value);
+                    }
 
                     if (DEBUG)
                     {
-                        Console.WriteLine("Hora: " + DateTime.Now.ToString("mm:ss:ms") + " Computador: " + Message.Server + " Valor:" + Message.InformacionAdicional + " ");
+                        Console.WriteLine("Hora: " + DateTime.Now.ToString("mm:ss:fff") + " Computador: " + Message.Server + " Valor:" + Message.InformacionAdicional + " ");
                         Console.WriteLine("");
                     }
                     break;
@@ -164,8 +170,8 @@ namespace JALREVAN.PlcParser.Services
 
                 if (variable.Value != value)
                 {
+                    Send_PLC_PC_Message(new PLCAddress() { Name = variable.Name, Value = value }).Wait();
                     variable.Value = value;
-                    Send_PLC_PC_Message(variable);
                 }
             }
         }
@@ -177,8 +183,6 @@ namespace JALREVAN.PlcParser.Services
 
             if (messageList.Count > 0)
             {
-                service.DeleteComunicacionMensajes(messageList);
-
                 foreach (var item in messageList)
                 {
                     foreach (var innerItem in MESSAGES_LIST)
@@ -189,20 +193,25 @@ namespace JALREVAN.PlcParser.Services
                             {
                                 if (variable.Name == innerItem.Client)
                                 {
-                                    Mensaje toSendMessage = innerItem;
+                                    Mensaje toSendMessage = new Mensaje() { ID = innerItem.ID, Client = innerItem.Client, Server = innerItem.Server, FK_Sentido = innerItem.FK_Sentido };
                                     toSendMessage.InformacionAdicional = item.InformacionAdicional;
-                                    Send_PC_PLC_Message(toSendMessage);
+                                    Send_PC_PLC_Message(toSendMessage).Wait();
                                 }
                             }
                         }
                     }
                 }
+
+                service.DeleteComunicacionMensajes(messageList);
             }
         }
 
         private bool ReadPlcValue(string Address)
         {
-            return (bool)CURRENT_PLC.Read(Address);
+            lock (CURRENT_PLC)
+            {
+                return (bool)CURRENT_PLC.Read(Address);
+            }
         }
 
         public bool ReadSpecificFlag(Mensaje VariableMessage)
