@@ -23,7 +23,7 @@ namespace JALREVAN.PlcParser
                 Console.WriteLine("PLC Not Foud");
 
                 Mantenimiento reportePlc = new Mantenimiento();
-                reportePlc.id = System.Guid.NewGuid().ToString();
+                reportePlc.id = Guid.NewGuid().ToString();
                 reportePlc.active = 1;
                 reportePlc.descripcion = "PLC no disponible";
                 reportePlc.maquina_id = new ConfigService().GetConfig().ID;

@@ -18,7 +18,7 @@ namespace JALREVAN.PlcParser
 
         private static void SetVersion()
         {
-            string version = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion.ToString();
+            string version = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
             WatchdogService service = new WatchdogService();
             var watchdog = service.GetWatchdog();
             watchdog.PLCParserVersion = version;

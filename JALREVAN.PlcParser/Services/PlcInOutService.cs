@@ -45,7 +45,6 @@ namespace JALREVAN.PlcParser.Services
         private bool ConfigPLC()
         {
             bool isPlcOpen = false;
-            Config currentConfig = new Config();
             CURRENT_PLC = new Plc(CpuType.Logo0BA8, CONFIG.IP, CONFIG.RACK, CONFIG.SLOT);
             try
             {
@@ -123,14 +122,13 @@ namespace JALREVAN.PlcParser.Services
             {
                 if (item.Client == AddresValue.Name)
                 {
-                    Mensaje cloneMessage = item;
-                    cloneMessage.InformacionAdicional = AddresValue.Value ? "1" : "0";
-                    cloneMessage.FK_Sentido = "IN";
-                    newMessage.Add(cloneMessage);
+                    item.InformacionAdicional = AddresValue.Value ? "1" : "0";
+                    item.FK_Sentido = "IN";
+                    newMessage.Add(item);
                     ComunicacionService service = new ComunicacionService();
                     service.SetMensajes(newMessage);
                     if (DEBUG)
-                        Console.WriteLine("Hora: " + DateTime.Now.ToString("HH:mm:ss.fff") + " PLC: " + cloneMessage.Server + " Valor: " + cloneMessage.InformacionAdicional);
+                        Console.WriteLine("Hora: " + DateTime.Now.ToString("HH:mm:ss.fff") + " PLC: " + item.Server + " Valor: " + item.InformacionAdicional);
                     break;
                 }
             }
@@ -144,12 +142,11 @@ namespace JALREVAN.PlcParser.Services
             {
                 if (item.Name == Message.Client)
                 {
-                    PLCAddress address = item;
-                    address.Value = Message.InformacionAdicional == "1" ? true : false;
+                    item.Value = Message.InformacionAdicional == "1";
 
                     lock (CURRENT_PLC)
                     {
-                        CURRENT_PLC.Write(address.Adress, address.Value);
+                        CURRENT_PLC.Write(item.Adress, item.Value);
                     }
 
                     if (DEBUG)
@@ -216,8 +213,8 @@ namespace JALREVAN.PlcParser.Services
 
         public bool ReadSpecificFlag(Mensaje VariableMessage)
         {
-            var service = GetVariable(VariableMessage);
-            return ReadPlcValue(service.Adress);
+            var variable = GetVariable(VariableMessage);
+            return ReadPlcValue(variable.Adress);
         }
     }
 }
