@@ -1,5 +1,3 @@
-using Timer = System.Windows.Forms.Timer;
-
 namespace JALREVAN {
 
     public partial class Mantenaince {

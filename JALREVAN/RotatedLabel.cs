@@ -12,7 +12,7 @@ namespace JALREVAN {
             Brush myforeground = new SolidBrush(ForeColor);
             // Moves the origin to the right edge and a quarter down before rotating, so the text
             // turns about that point.
-            e.Graphics.TranslateTransform(Width / 1, Height / 4);
+            e.Graphics.TranslateTransform(Width, Height / 4);
             e.Graphics.RotateTransform(RotateAngle);
             e.Graphics.DrawString(NewText, Font, myforeground, 0, 0);
             myforeground.Dispose();
